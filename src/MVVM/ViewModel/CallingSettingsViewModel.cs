@@ -19,7 +19,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Holds the calling service's editable settings. Changes stay local until UpdateSettings
     /// writes them through the settings service.
     /// </summary>
-    class CallingSettingsViewModel : ViewModel
+    class CallingSettingsViewModel : Core.ViewModel
     {
         private string _messagingType;
         private string _comPort;

@@ -12,7 +12,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Sends a two-line test message to a serial display at 9600 baud, 8 data bits, no parity and
     /// one stop bit.
     /// </summary>
-    class ComPortTesterViewModel : ViewModel
+    class ComPortTesterViewModel : Core.ViewModel
     {
         private readonly MessageService _messageService;
         private readonly Log _log;
@@ -62,8 +62,8 @@ namespace ApplicationManager.MVVM.ViewModel
             get { return _comPort; }
             set
             {
-                
                 _comPort = value;
+                CheckCanSendMessage();
                 OnPropertyChanged(nameof(ComPort));
             }
         }

@@ -10,7 +10,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Checks EMIS login details by calling the authorise request in the background and reports the
     /// result through the message service.
     /// </summary>
-    class EmisTestHarnessViewModel : ViewModel
+    class EmisTestHarnessViewModel : Core.ViewModel
     {
         private string _ip;
         private string _db;

@@ -19,7 +19,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Edits the Integrate service settings; every editable setter marks the form dirty, and fetch
     /// or save clear the flag only after all fields are reassigned.
     /// </summary>
-    internal class IntegrateSettingsViewModel : ViewModel
+    internal class IntegrateSettingsViewModel : Core.ViewModel
     {
         private string _serverUrlInput;
         private string _mivabexClientIdInput;
@@ -194,7 +194,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 return "https://default.integration-host.example/api/integration-request/parental-nagging";
             }
 
-            string pattern1 = "^https:\\/\\/[0-9a-z.]{1,}\\/api\\/integration-request\\/parental-nagging";
+            string pattern1 = "^https:\\/\\/[0-9a-z.-]{1,}\\/api\\/integration-request\\/parental-nagging";
             var regex1 = new Regex(pattern1);
 
             // Matches at the start only, so anything after the path is kept unchanged.

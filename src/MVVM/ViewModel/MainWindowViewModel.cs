@@ -11,7 +11,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Shell view model: the page commands navigate and set the header title shown for the current
     /// page.
     /// </summary>
-    internal class MainWindowViewModel : ViewModel
+    internal class MainWindowViewModel : Core.ViewModel
     {
         private String _currentViewName;
         public string CurrentViewName 

@@ -14,7 +14,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// <summary>
     /// Edits the Manager service settings; only Debug can be edited here.
     /// </summary>
-    internal class ManagerSettingsViewModel : ViewModel
+    internal class ManagerSettingsViewModel : Core.ViewModel
     {
 
         private bool _debug;

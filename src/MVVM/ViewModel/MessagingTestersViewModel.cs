@@ -8,7 +8,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Switches the tester sub-page. Each Is*Default flag is false for the selected tab and true
     /// for the others.
     /// </summary>
-    internal class MessagingTestersViewModel : ViewModel
+    internal class MessagingTestersViewModel : Core.ViewModel
     {
         #region MessagingTestersViewModel Properties
         public bool IsComPortDefault { get; set; }

@@ -9,7 +9,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Exposes the shared MessageService notification to the banner and refreshes it whenever a
     /// message changes.
     /// </summary>
-    internal class NotificationBannerViewModel : ViewModel
+    internal class NotificationBannerViewModel : Core.ViewModel
     {
         #region NotificationBannerViews Properties
         //  Message Service

@@ -17,7 +17,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Edits PMS service settings. Process name and port are kept from the last fetch so the save
     /// writes them back unchanged.
     /// </summary>
-    internal class PmsSettingsViewModel : ViewModel
+    internal class PmsSettingsViewModel : Core.ViewModel
     {
         private string _siteListInput;
         private bool _analyticsInput;

@@ -12,7 +12,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// <summary>
     /// Verifies an activation key and shows the resulting device id for copying.
     /// </summary>
-    internal class SystmOneActivatorViewModel : ViewModel
+    internal class SystmOneActivatorViewModel : Core.ViewModel
     {
         #region ViewModel Properties
         private string _apiKey;
@@ -136,8 +136,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 // Clipboard access needs an STA thread; this runs on the UI thread through the
                 // command binding.
                 Clipboard.SetText(DeviceId);
-                // The banner says "API key", but the text copied is the DeviceId.
-                _messageService.SendMessage("API key successfully copied to clipboard", MessageType.Success);
+                _messageService.SendMessage("Device id successfully copied to clipboard", MessageType.Success);
             });
         }
         #endregion

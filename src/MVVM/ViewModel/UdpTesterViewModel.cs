@@ -12,7 +12,7 @@ namespace ApplicationManager.MVVM.ViewModel
     /// Sends a two-line test message over UDP. The send button is disabled while sending and for 3
     /// s after a successful send.
     /// </summary>
-    internal class UdpTesterViewModel : ViewModel
+    internal class UdpTesterViewModel : Core.ViewModel
     {
         #region UdpTesterViewModel Properties
         private readonly MessageService _messageService;

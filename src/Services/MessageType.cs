@@ -1,0 +1,9 @@
+namespace ApplicationManager.Services
+{
+    enum MessageType
+    {
+        Info,
+        Success,
+        Error
+    }
+}
