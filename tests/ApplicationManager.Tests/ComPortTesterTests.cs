@@ -30,12 +30,12 @@ namespace ApplicationManager.Tests
 
         private static ComPortTesterViewModel NewViewModel()
         {
-            var log = new Log("ApplicationManagerTests", "test");
+            var log = TestSupport.NewLog();
             return new ComPortTesterViewModel(new MessageService(new CancellationTokenService()), log, new ComPortMessagingService(log));
         }
 
-        /// <summary>Starts socat, runs the test with the paths of A and B, then ends socat.</summary>
-        private static void WithPtyPair(Action<string, string> test)
+        // Starts socat, runs the test with the path of A and B opened for reading, then ends socat.
+        private static void WithPtyPair(Action<string, FileStream> test)
         {
             var folder = Path.Combine(Path.GetTempPath(), "j14-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -45,8 +45,8 @@ namespace ApplicationManager.Tests
             try
             {
                 socat.BeginErrorReadLine();
-                Assert.True(WaitUntil(() => File.Exists(a) && File.Exists(b), 5000), "socat did not create the pty links");
-                test(a, b);
+                Assert.True(TestSupport.WaitUntil(() => File.Exists(a) && File.Exists(b), 5000), "socat did not create the pty links");
+                using (var port = new FileStream(b, FileMode.Open, FileAccess.Read)) test(a, port);
             }
             finally
             {
@@ -56,7 +56,7 @@ namespace ApplicationManager.Tests
             }
         }
 
-        /// <summary>Reads from B until count bytes or the timeout; returns what arrived.</summary>
+        // Reads B until count bytes arrive or the timeout passes.
         private static byte[] ReadFrom(FileStream port, int count, int timeoutMilliseconds)
         {
             var received = new List<byte>();
@@ -71,67 +71,50 @@ namespace ApplicationManager.Tests
             lock (received) return received.ToArray();
         }
 
-        private static bool WaitUntil(Func<bool> condition, int timeoutMilliseconds)
-        {
-            var stopwatch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (stopwatch.ElapsedMilliseconds > timeoutMilliseconds) return false;
-                Thread.Sleep(20);
-            }
-            return true;
-        }
 
         [Fact]
         public void J14_SendMessage_WritesTheFrameToThePort()
         {
-            var preload = Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "";
-            Assert.True(preload.Contains("modemlines.so"),
+            Assert.True((Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("modemlines.so"),
                 "LD_PRELOAD must name stubs/serial/modemlines.so: run `dotnet test -e LD_PRELOAD=$PWD/stubs/serial/modemlines.so`");
 
-            WithPtyPair((a, b) =>
+            WithPtyPair((a, port) =>
             {
-                using (var port = new FileStream(b, FileMode.Open, FileAccess.Read))
-                {
-                    var viewModel = NewViewModel();
-                    viewModel.Line1 = "AB";
-                    viewModel.Line2 = "C";
-                    viewModel.ComPort = a;
-                    Assert.True(viewModel.CanSendMessage);
+                var viewModel = NewViewModel();
+                viewModel.Line1 = "AB";
+                viewModel.Line2 = "C";
+                viewModel.ComPort = a;
+                Assert.True(viewModel.CanSendMessage);
 
-                    viewModel.SendMessageCommand.Execute(null);
+                viewModel.SendMessageCommand.Execute(null);
 
-                    Assert.Equal(ExpectedFrame, ReadFrom(port, ExpectedFrame.Length, 5000));
-                }
+                Assert.Equal(ExpectedFrame, ReadFrom(port, ExpectedFrame.Length, 5000));
             });
         }
 
         [Fact]
         public void J14_MissingPort_RestoresTheButtonAndWritesNothing()
         {
-            WithPtyPair((a, b) =>
+            WithPtyPair((a, port) =>
             {
-                using (var port = new FileStream(b, FileMode.Open, FileAccess.Read))
+                var viewModel = NewViewModel();
+                var texts = new List<string>();
+                viewModel.PropertyChanged += (s, e) =>
                 {
-                    var viewModel = NewViewModel();
-                    var texts = new List<string>();
-                    viewModel.PropertyChanged += (s, e) =>
-                    {
-                        if (e.PropertyName == nameof(viewModel.SendMessageButtonText))
-                            lock (texts) texts.Add(viewModel.SendMessageButtonText);
-                    };
-                    viewModel.Line1 = "AB";
-                    viewModel.Line2 = "C";
-                    viewModel.ComPort = Path.Combine(Path.GetDirectoryName(a), "missing", "port");
-                    Assert.True(viewModel.CanSendMessage);
+                    if (e.PropertyName == nameof(viewModel.SendMessageButtonText))
+                        lock (texts) texts.Add(viewModel.SendMessageButtonText);
+                };
+                viewModel.Line1 = "AB";
+                viewModel.Line2 = "C";
+                viewModel.ComPort = Path.Combine(Path.GetDirectoryName(a), "missing", "port");
+                Assert.True(viewModel.CanSendMessage);
 
-                    viewModel.SendMessageCommand.Execute(null);
+                viewModel.SendMessageCommand.Execute(null);
 
-                    Assert.True(WaitUntil(() => { lock (texts) return texts.Count == 2; }, 5000), "the send did not finish");
-                    Assert.Equal(new[] { "Sending Message...", "Send Message" }, texts);
-                    Assert.True(viewModel.CanSendMessage);
-                    Assert.Empty(ReadFrom(port, 1, 1000));
-                }
+                Assert.True(TestSupport.WaitUntil(() => { lock (texts) return texts.Count == 2; }, 5000), "the send did not finish");
+                Assert.Equal(new[] { "Sending Message...", "Send Message" }, texts);
+                Assert.True(viewModel.CanSendMessage);
+                Assert.Empty(ReadFrom(port, 1, 1000));
             });
         }
     }

@@ -47,13 +47,13 @@ namespace ApplicationManager.Tests
         /// <summary>
         /// The standard user's socket client, pointed at a loopback port of the test.
         /// </summary>
-        public static SocketClientService SocketClient(Log log, int port)
+        public static SocketClientService SocketClient(Log log, int port, CancellationTokenSource cancellationTokenSource)
         {
             return new SocketClientService(new TcpSocketClientParameters()
             {
                 Log = log,
                 IpEndPoint = new IPEndPoint(IPAddress.Loopback, port),
-                CancellationTokenSource = new CancellationTokenSource(),
+                CancellationTokenSource = cancellationTokenSource,
                 Encoding = Encoding.ASCII
             });
         }
@@ -65,9 +65,10 @@ namespace ApplicationManager.Tests
         {
             var services = new ServiceCollection();
             var log = NewLog();
-            var socketClient = SocketClient(log, managerPort);
+            var cancellationTokenService = new CancellationTokenService();
+            var socketClient = SocketClient(log, managerPort, cancellationTokenService.CancellationTokenSource);
             services.AddSingleton(log);
-            services.AddSingleton(new CancellationTokenService());
+            services.AddSingleton(cancellationTokenService);
             services.AddSingleton<IServiceManager>(new NonPrivilegedServiceManager(log, socketClient));
             services.AddSingleton<ISettingsService>(new NonPrivilegedSettingsService(log, socketClient));
             services.AddTransient<NavigationService>();

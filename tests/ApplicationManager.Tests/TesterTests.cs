@@ -4,7 +4,6 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace ApplicationManager.Tests
@@ -58,10 +57,10 @@ namespace ApplicationManager.Tests
                     LineTwo = "Room 3",
                     UdpPort = ((IPEndPoint)receiver.Client.LocalEndPoint).Port.ToString()
                 };
-                Task<UdpReceiveResult> received = receiver.ReceiveAsync();
+                receiver.Client.ReceiveTimeout = 5000;
                 tester.SendMessageCommand.Execute(null);
-                Assert.True(received.Wait(5000));
-                Assert.Equal("Ticket 12\r\nRoom 3", Encoding.ASCII.GetString(received.Result.Buffer));
+                var sender = new IPEndPoint(IPAddress.Any, 0);
+                Assert.Equal("Ticket 12\r\nRoom 3", Encoding.ASCII.GetString(receiver.Receive(ref sender)));
 
                 tester.UdpPort = "x";
                 tester.SendMessageCommand.Execute(null);
