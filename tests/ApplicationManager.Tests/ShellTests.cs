@@ -45,14 +45,14 @@ namespace ApplicationManager.Tests
             var changes = new List<string>();
             banner.PropertyChanged += (o, e) => changes.Add(e.PropertyName);
 
-            messageService.SendMessage("Saved", MessageType.Success, 300);
+            messageService.SendMessage("Saved", MessageType.Success, 1000);
             Assert.True(banner.NotificationDisplay);
             Assert.Equal("Saved", banner.NotificationMessage);
             Assert.Equal(MessageType.Success, banner.NotificationType);
             Assert.Contains("NotificationDisplay", changes);
 
             changes.Clear();
-            messageService.SendMessage("Saved", MessageType.Success, 300);
+            messageService.SendMessage("Saved", MessageType.Success, 1000);
             Assert.Empty(changes);
             Assert.True(TestSupport.WaitUntil(() => !banner.NotificationDisplay));
 
