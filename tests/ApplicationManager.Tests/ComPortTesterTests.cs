@@ -76,7 +76,7 @@ namespace ApplicationManager.Tests
         public void J14_SendMessage_WritesTheFrameToThePort()
         {
             Assert.True((Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("modemlines.so"),
-                "LD_PRELOAD must name stubs/serial/modemlines.so: run `dotnet test -e LD_PRELOAD=$PWD/stubs/serial/modemlines.so`");
+                "LD_PRELOAD must name stubs/serial/modemlines.so: run `dotnet build && dotnet test --no-build -e LD_PRELOAD=$PWD/stubs/serial/modemlines.so`");
 
             WithPtyPair((a, port) =>
             {
