@@ -11,9 +11,9 @@ namespace ApplicationManager
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Any mouse-down on the window starts a drag, which lets the window be moved by its
-            // body.
-            MouseDown += (o, evt) => { DragMove(); };
+            // A left-button press on the window starts a drag, which lets the window be moved by
+            // its body; DragMove throws for any other button.
+            MouseLeftButtonDown += (o, evt) => { DragMove(); };
         }
 
         private void CloseButton_Click(object sender, RoutedEventArgs e)

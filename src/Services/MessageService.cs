@@ -19,6 +19,7 @@ namespace ApplicationManager.Services
         private Notification _notification;
         private readonly CancellationTokenSource _globalCancellationTokenSource;
         private CancellationTokenSource _localCancellationTokenSource;
+        private readonly object _notificationLock = new object();
 
         /// <summary>
         /// Every assignment raises MessageChanged, including the reset back to empty.
@@ -47,23 +48,26 @@ namespace ApplicationManager.Services
 
         public void SendMessage(string message, MessageType type, int delay = 5000)
         {
-            // Sending the same message and type again while it is showing does nothing and does
-            // not restart the timer.
-            if (Notification.Message == message && Notification.Type == type)
+            lock (_notificationLock)
             {
-                return;
-            }
-            // Cancelling the earlier timer keeps it from clearing this newer message.
-            if (Notification.Display)
-            {
-                _localCancellationTokenSource?.Cancel();
-            }
-            Notification = new Notification() { Message = message, Type = type, Display = true };
-            // A delay of zero or less leaves the message up until it is discarded or replaced.
-            if (delay > 0)
-            {
-                _localCancellationTokenSource = new CancellationTokenSource();
-                DiscardAfterDelay(delay, _localCancellationTokenSource);
+                // Sending the same message and type again while it is showing does nothing and
+                // does not restart the timer.
+                if (Notification.Message == message && Notification.Type == type)
+                {
+                    return;
+                }
+                // Cancelling the earlier timer keeps it from clearing this newer message.
+                if (Notification.Display)
+                {
+                    _localCancellationTokenSource?.Cancel();
+                }
+                Notification = new Notification() { Message = message, Type = type, Display = true };
+                // A delay of zero or less leaves the message up until it is discarded or replaced.
+                if (delay > 0)
+                {
+                    _localCancellationTokenSource = new CancellationTokenSource();
+                    DiscardAfterDelay(delay, _localCancellationTokenSource);
+                }
             }
         }
 
@@ -80,12 +84,16 @@ namespace ApplicationManager.Services
                 //Wait for specified time 
                 await Task.Delay(delay);
 
-                //Check if the cancellation token source has been cancelled or not
-                if (!localCancellationSource.IsCancellationRequested)
+                //Check if the cancellation token source has been cancelled or not; the lock
+                //keeps a newer message from being sent between the check and the discard
+                lock (_notificationLock)
                 {
-                    // This runs on a thread-pool thread, so MessageChanged handlers may be called
-                    // off the UI thread.
-                    DiscardMessage();
+                    if (!localCancellationSource.IsCancellationRequested)
+                    {
+                        // This runs on a thread-pool thread, so MessageChanged handlers may be
+                        // called off the UI thread.
+                        DiscardMessage();
+                    }
                 }
             }, _globalCancellationTokenSource.Token).Start();
         }

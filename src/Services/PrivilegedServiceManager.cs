@@ -28,20 +28,16 @@ namespace ApplicationManager.Services
 
         public void RestartService(string serviceName, int delayServiceRestartSeconds = 0, double maxTimeoutSeconds = 60)
         {
-            // The delay and timeout arguments are ignored; the fixed values 0 and 60 are always
-            // passed.
-            _serviceController.RestartService(serviceName, 0, 60);
+            _serviceController.RestartService(serviceName, delayServiceRestartSeconds, maxTimeoutSeconds);
         }
 
         public void StartService(string serviceName, double maxTimeoutSeconds = 60)
         {
-            // The caller's timeout is ignored; 60 is always passed.
-            _serviceController.StartService(serviceName, 60);
+            _serviceController.StartService(serviceName, maxTimeoutSeconds);
         }
         public void StopService(string serviceName, int delayServiceRestartSeconds = 0)
         {
-            // The caller's delay is ignored; 0 is always passed.
-            _serviceController.StopService(serviceName, 0);
+            _serviceController.StopService(serviceName, delayServiceRestartSeconds);
         }
     }
 }

@@ -1,3 +1,4 @@
+using ApplicationManager.MVVM.ViewModel;
 using ApplicationManager.Services;
 using Integrate.SharedFunctions;
 using Integrate.SharedSchemas.ServiceManagement;
@@ -44,6 +45,24 @@ namespace ApplicationManager.Tests
             Assert.Equal(new[] { "A1", "B2" }, saved.Sites);
             Assert.Equal(new[] { MivabexServices.Integrate }, controller.Restarted);
             Assert.Null(settingsService.GetPmsServiceSettings());
+        }
+
+        [Fact]
+        public void IntegratePageWithNoSettingsFile_SavesWithoutSites()
+        {
+            var log = TestSupport.NewLog();
+            var settingsService = new PrivilegedSettingsService(log, new SharedSettingsWorker(log, new FileManager(log)),
+                new PrivilegedServiceManager(log, new RecordingServiceController()));
+            var messages = new MessageService(new CancellationTokenService());
+            File.Delete("C:\\Mivabex\\Integrate\\Settings\\" + MivabexServices.Integrate + "Settings.json");
+
+            var page = new IntegrateSettingsViewModel(settingsService, new CancellationTokenService(), log, messages);
+            Assert.True(TestSupport.WaitUntil(() => messages.Notification.Message == "Cannot retrieve settings"), "no fetch error");
+            page.ClientId = "clinic-8";
+            page.UpdateSettingsCommand.Execute(null);
+
+            Assert.True(TestSupport.WaitUntil(() => messages.Notification.Message == "Successfully updated settings"), "no save");
+            Assert.Equal("clinic-8", settingsService.GetIntegrateServiceSettings().MivabexClientId);
         }
     }
 }

@@ -66,7 +66,7 @@ namespace ApplicationManager.Tests
             using (var user = new StandardUser())
             {
                 // Debug on in the stand-in's file, so the page's load can be seen.
-                user.SettingsService.SetManagerServiceSettings(new ServiceSettings { Process = MivabexServices.Manager, Debug = true });
+                user.SettingsService.SetManagerServiceSettings(new ServiceSettings { Process = MivabexServices.Manager, Port = 777, Debug = true });
                 var page = new ManagerSettingsViewModel(user.SettingsService, user.Cancellation, user.Log, user.Messages);
                 WaitUntil(() => page.Debug && !page.EnableSubmitChanges, "the stand-in's settings loaded");
 
@@ -75,7 +75,8 @@ namespace ApplicationManager.Tests
 
                 var saved = JsonConvert.DeserializeObject<ServiceSettings>(user.ReadSettings(MivabexServices.Manager));
                 Assert.False(saved.Debug);
-                Assert.Equal(666, saved.Port);
+                // The fetched port is written back.
+                Assert.Equal(777, saved.Port);
                 var reread = new ManagerSettingsViewModel(user.SettingsService, user.Cancellation, user.Log, user.Messages);
                 Refetch(reread, reread.ResetSettingsCommand, nameof(reread.Debug));
                 Assert.False(reread.Debug);
@@ -99,6 +100,12 @@ namespace ApplicationManager.Tests
                 Assert.Equal("abc-clinic", reread.ClientId);
                 // The host has a '-', which once made every save append the path again.
                 Assert.Equal("https://abc-clinic.integration-host.example/api/integration-request/parental-nagging", reread.ServerUrl);
+
+                // So does a host with capitals and a port.
+                const string url = "https://Abc-Clinic.integration-host.example:8443/api/integration-request/parental-nagging";
+                reread.ServerUrl = url;
+                Save(user, reread.UpdateSettingsCommand);
+                Assert.Equal(url, JsonConvert.DeserializeObject<IntegrateServiceSettings>(user.ReadSettings(MivabexServices.Integrate)).ServerUrl);
             }
         }
 
@@ -133,6 +140,10 @@ namespace ApplicationManager.Tests
                 page.CallDeviceSettingsIp = "10.0.0.21";
                 page.CallDeviceSettingsName = "Reception";
                 page.CallDeviceSettingsType = "Display";
+                // Emptying one of the three inputs withdraws the add again.
+                page.CallDeviceSettingsName = string.Empty;
+                Assert.False(page.CanSaveDeviceSettingsInputs);
+                page.CallDeviceSettingsName = "Reception";
                 page.AddDeviceSettingsCommand.Execute(null);
                 Save(user, page.UpdateSettingsCommand);
 

@@ -393,6 +393,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 
               
             }, _cancellationTokenSource.Token);
+            updateSettings.ContinueWith(t => _messageService.SendMessage("Cannot update settings", Services.MessageType.Error, 5000), TaskContinuationOptions.OnlyOnFaulted);
             updateSettings.Start();
         }
 
@@ -420,7 +421,7 @@ namespace ApplicationManager.MVVM.ViewModel
 
         private bool CanClearDeviceDetails()
         {
-            if (string.IsNullOrEmpty(CallDeviceSettingsName) || string.IsNullOrEmpty(CallDeviceSettingsIp) || string.IsNullOrEmpty(CallDeviceSettingsType))
+            if (!string.IsNullOrEmpty(CallDeviceSettingsName) || !string.IsNullOrEmpty(CallDeviceSettingsIp) || !string.IsNullOrEmpty(CallDeviceSettingsType))
             {
                 return true;
             }
@@ -428,8 +429,7 @@ namespace ApplicationManager.MVVM.ViewModel
         }
 
         /// <summary>
-        /// The first true branch wins, so once the save flag is on, nothing here turns the clear
-        /// flag off; only ClearDeviceSettings resets both.
+        /// Save needs all three inputs, clear needs any one of them; with none, both are off.
         /// </summary>
         private void SetDeviceContolButtonStatuses()
         {
@@ -439,6 +439,7 @@ namespace ApplicationManager.MVVM.ViewModel
             } else if (CanClearDeviceDetails())
             {
                 CanClearDeviceSettingsInputs = true;
+                CanSaveDeviceSettingsInputs = false;
             } else
             {
                 CanClearDeviceSettingsInputs = false;

@@ -22,6 +22,7 @@ namespace ApplicationManager.MVVM.ViewModel
         private bool _beep;
         private string _comPort;
         private bool _canSendMessage;
+        private bool _sending;
         private string _sendMessageButtonText = "Send Message";
 
 
@@ -114,17 +115,18 @@ namespace ApplicationManager.MVVM.ViewModel
             {
                 ComPort = "COM" + ComPort;
             }
-            // CanSendMessage must be true, which needs both lines and a port. The sending task
-            // clears it, which stops a second send while one is running.
+            // CanSendMessage must be true, which needs both lines and a port. It is cleared before
+            // the sending task starts and stays off until it ends, which stops a second send.
             if (!CanSendMessage)
             {
                 _messageService.SendMessage("All fields are required", MessageType.Info, 5000);
                 return;
             }
 
+            _sending = true;
+            CanSendMessage = false;
             new Task(async () =>
             {
-                CanSendMessage = false;
                 SendMessageButtonText = "Sending Message...";
 
                 // After a successful send, the button stays disabled for 5 seconds before it can
@@ -135,17 +137,19 @@ namespace ApplicationManager.MVVM.ViewModel
                 }
              
 
+                _sending = false;
                 CheckCanSendMessage();
                 SendMessageButtonText = "Send Message";
             }).Start();
         }
 
         /// <summary>
-        /// Both lines and the port must be non-empty. Beep is not required.
+        /// Both lines and the port must be non-empty, and no send may be running. Beep is not
+        /// required.
         /// </summary>
         private void CheckCanSendMessage()
         {
-            if (string.IsNullOrEmpty(Line1) || string.IsNullOrEmpty(Line2) || string.IsNullOrEmpty(ComPort))
+            if (_sending || string.IsNullOrEmpty(Line1) || string.IsNullOrEmpty(Line2) || string.IsNullOrEmpty(ComPort))
             {
                 CanSendMessage = false;
                 return;

@@ -134,7 +134,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 {
                     Process = MivabexServices.Integrate,
                     Port = _port,
-                    Sites = Sites.Split(',').Select(site => site.Replace(" ", "")).ToArray(),
+                    Sites = Sites?.Split(',').Select(site => site.Replace(" ", "")).ToArray(),
                     MivabexClientId = ClientId,
                     ServerUrl = ValidateUrl(ServerUrl),
                     Debug = Debug
@@ -153,6 +153,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 EnableSubmitChanges = false;
                 _messageService.SendMessage("Successfully updated settings", MessageType.Success);
             }, _cancellationTokenSource.Token);
+            task.ContinueWith(t => _messageService.SendMessage("Cannot update settings", MessageType.Error), TaskContinuationOptions.OnlyOnFaulted);
             task.Start();
         }
 
@@ -194,7 +195,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 return "https://default.integration-host.example/api/integration-request/parental-nagging";
             }
 
-            string pattern1 = "^https:\\/\\/[0-9a-z.-]{1,}\\/api\\/integration-request\\/parental-nagging";
+            string pattern1 = "^https:\\/\\/[0-9a-zA-Z.:-]{1,}\\/api\\/integration-request\\/parental-nagging";
             var regex1 = new Regex(pattern1);
 
             // Matches at the start only, so anything after the path is kept unchanged.
@@ -203,7 +204,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 return url;
             }
             
-            string pattern2 = "^https:\\/\\/[0-9a-z.]{1,}";
+            string pattern2 = "^https:\\/\\/[0-9a-zA-Z.:-]{1,}";
             var regex2 = new Regex(pattern2);
 
             if (regex2.Matches(url).Count > 0)

@@ -21,7 +21,7 @@ namespace ApplicationManager.MVVM.ViewModel
         private bool _enableSubmitChanges;
         private string _serviceName;
         /// <summary>
-        /// Read at fetch time but not used for the save, which writes a fixed port.
+        /// Kept from the last fetch so a save writes the same port back.
         /// </summary>
         private int _port;
 
@@ -88,7 +88,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 var settings = new ServiceSettings()
                 {
                     Process = MivabexServices.Manager,
-                    Port = 666,
+                    Port = _port,
                     Debug = Debug
                 };
 
@@ -100,6 +100,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 EnableSubmitChanges = false;
                 _messageService.SendMessage("Successfully updated settings", MessageType.Success);
             }, _cancellationTokenSource.Token);
+            task.ContinueWith(t => _messageService.SendMessage("Cannot update settings", MessageType.Error), TaskContinuationOptions.OnlyOnFaulted);
             task.Start();
         }
 

@@ -113,7 +113,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 {
                     Process = _serviceName,
                     Port = _port,
-                    Sites = Sites.Split(',').Select(site => site.Replace(" ", "")).ToArray(),
+                    Sites = Sites?.Split(',').Select(site => site.Replace(" ", "")).ToArray(),
                     DataAnalyticsEnabled = Analytics,
                     Debug = Debug
                 };
@@ -128,6 +128,7 @@ namespace ApplicationManager.MVVM.ViewModel
                 EnableSubmitChanges = false;
                 _messageService.SendMessage("Successfully updated settings", MessageType.Success);
             }, _cancellationTokenSource.Token);
+            task.ContinueWith(t => _messageService.SendMessage("Cannot update settings", MessageType.Error), TaskContinuationOptions.OnlyOnFaulted);
             task.Start();
         }
 

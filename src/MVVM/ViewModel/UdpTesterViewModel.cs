@@ -26,6 +26,7 @@ namespace ApplicationManager.MVVM.ViewModel
         private string _udpPort = "8089";
         private string _computerName;
         private bool _canSendMessage;
+        private bool _sending;
         private string _sendMessageButtonText = "Send Message";
 
         public string LineOne
@@ -122,11 +123,12 @@ namespace ApplicationManager.MVVM.ViewModel
                 return;
             }
 
+            // Set our button to prevent spam and disable message button until the send ends
+            _sending = true;
+            CanSendMessage = false;
             // Start a new thread so that the UI doesn't freeze waiting for the sockets 
             new Task(async () =>
             {
-                // Set our button to prevent spam and disable message button
-                CanSendMessage = false;
                 // Button state changes run on the task thread.
                 SendMessageButtonText = "Sending Message...";
 
@@ -137,6 +139,7 @@ namespace ApplicationManager.MVVM.ViewModel
                     await Task.Delay(3000);
                 }
 
+                _sending = false;
                 // Re-checks instead of setting true, in case fields were cleared during the send.
                 CheckCanSendMessage();
                 SendMessageButtonText = "Send Message";
@@ -145,7 +148,7 @@ namespace ApplicationManager.MVVM.ViewModel
 
         private void CheckCanSendMessage()
         {
-            if (string.IsNullOrEmpty(LineOne) || string.IsNullOrEmpty(LineTwo) || string.IsNullOrEmpty(UdpPort))
+            if (_sending || string.IsNullOrEmpty(LineOne) || string.IsNullOrEmpty(LineTwo) || string.IsNullOrEmpty(UdpPort))
             {
                 CanSendMessage = false;
                 return;
