@@ -101,7 +101,7 @@ namespace ApplicationManager.Tests
                 // The host has a '-', which once made every save append the path again.
                 Assert.Equal("https://abc-clinic.integration-host.example/api/integration-request/parental-nagging", reread.ServerUrl);
 
-                // So does a host with capitals and a port.
+                // A host with capitals and a port keeps the path once too.
                 const string url = "https://Abc-Clinic.integration-host.example:8443/api/integration-request/parental-nagging";
                 reread.ServerUrl = url;
                 Save(user, reread.UpdateSettingsCommand);
